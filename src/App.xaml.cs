@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using HackerNewsReader.Resources;
 using HackerNewsReader.ViewModel;
 using GalaSoft.MvvmLight.Threading;
 

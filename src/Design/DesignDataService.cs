@@ -8,6 +8,8 @@ using System.IO;
 
 namespace HackerNewsReader.Design
 {
+    using ItemPage = HackerNewsReader.Model.ItemPage;
+
     /// <summary>
     /// Design time data service, for the design time data
     /// </summary>

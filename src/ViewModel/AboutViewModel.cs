@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight;
-using Microsoft.Phone.Globalization;
 using Microsoft.Phone.Tasks;
 using Microsoft.Phone.Controls;
 using System.Reflection;

@@ -5,7 +5,7 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using HackerNewsReader.Messages;
+using static HackerNewsReader.Messages;
 using HackerNewsReader.Model;
 using Microsoft.Phone.Tasks;
 using System.Globalization;

@@ -5,12 +5,14 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using HackerNewsReader.Model;
-using HackerNewsReader.ViewModel.Messages;
+using static HackerNewsReader.Messages;
 using Microsoft.Phone.Tasks;
 using System.Windows;
 
 namespace HackerNewsReader.ViewModel
 {
+    using ItemPage = HackerNewsReader.Model.ItemPage;
+
     /// <summary>
     /// Holds the items of one ItemPage and reports refresh progress through IsLoading and
     /// StatusMessage broadcasts.

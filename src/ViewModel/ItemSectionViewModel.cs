@@ -11,6 +11,8 @@ using HtmlAgilityPack;
 
 namespace HackerNewsReader.ViewModel
 {
+    using ItemPage = HackerNewsReader.Model.ItemPage;
+
     /// <summary>
     /// Wraps one story list (top, newest or ask) and its loaded pages; pages are created lazily as
     /// the user moves forward.

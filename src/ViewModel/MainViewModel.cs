@@ -8,6 +8,8 @@ using HackerNewsReader.Model;
 
 namespace HackerNewsReader.ViewModel
 {
+    using ItemPage = HackerNewsReader.Model.ItemPage;
+
     /// <summary>
     /// Root view model holding the three item sections, the comment section, the shared status
     /// text, the busy flag and the paging state.
@@ -264,7 +266,7 @@ namespace HackerNewsReader.ViewModel
             {
                 SelectedItemSection.CurrentItemPage = SelectedItemSection.GetNextPage(SelectedItemSection.CurrentItemPage);
                 // Refresh runs after the swap, so the new page is loaded rather than the old one.
-                SelectedItemSection.CurrentItemPage.Refresh();
+                SelectedItemSection.CurrentItemPage.Refresh(false);
 
             }
         }
@@ -277,7 +279,7 @@ namespace HackerNewsReader.ViewModel
                 // Flags are recomputed from the section's URLs before the refresh starts.
                 CanLoadPreviousPage = !string.IsNullOrEmpty(SelectedItemSection.PreviousPageUrl);
                 CanLoadNextPage = !string.IsNullOrEmpty(SelectedItemSection.NextPageUrl);
-                SelectedItemSection.CurrentItemPage.Refresh();
+                SelectedItemSection.CurrentItemPage.Refresh(false);
             }
         }
 
