@@ -105,6 +105,7 @@ namespace HackerNewsReader
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
             base.OnNavigatedFrom(e);
+            UpdateLiveTiles();
         }
 
         private void HandleErrorMessage(DialogMessage errorMessage)

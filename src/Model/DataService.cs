@@ -3,6 +3,7 @@ using HtmlAgilityPack;
 using System.Net;
 using System.Linq;
 using SharpGIS;
+using System.Xml.Linq;
 
 namespace HackerNewsReader.Model
 {
@@ -191,7 +192,16 @@ namespace HackerNewsReader.Model
         public static ItemPage ParseFrontPageXml(string xml)
         {
             var frontPage = new ItemPage();
-
+            // Each channel item of the RSS feed is a story, numbered from 1; its id is the one in
+            // its comments address.
+            int nr = 1;
+            foreach (var item in XDocument.Parse(xml).Descendants("item"))
+            {
+                string commentUrl = (string)item.Element("comments");
+                frontPage.Items.Add(new Item(nr++, int.Parse(commentUrl.Split('=')[1]), (string)item.Element("title"),
+                    (string)item.Element("link"), commentUrl, 0, null, null, null));
+            }
+            frontPage.Generated = DateTime.UtcNow;
 
             return frontPage;
         }

@@ -49,8 +49,8 @@ namespace HackerNewsReader.ViewModel
             // Each item section begins with one page at its list URL with StartNr 1; paging later
             // replaces that page object.
             HomeSection = new ItemSectionViewModel(dataService, new ItemSection("home", new ItemPage() { Url = BaseUrl, StartNr = 1 }));
-            AskSection = new ItemSectionViewModel(dataService, new ItemSection("new", new ItemPage() { Url = @"http://news.ycombinator.com/newest", StartNr = 1 }));
-            NewSection = new ItemSectionViewModel(dataService, new ItemSection("ask", new ItemPage() { Url = @"http://news.ycombinator.com/ask", StartNr = 1 }));
+            NewSection = new ItemSectionViewModel(dataService, new ItemSection("new", new ItemPage() { Url = @"http://news.ycombinator.com/newest", StartNr = 1 }));
+            AskSection = new ItemSectionViewModel(dataService, new ItemSection("ask", new ItemPage() { Url = @"http://news.ycombinator.com/ask", StartNr = 1 }));
 
             CommentSection = new CommentSectionViewModel(dataService, new CommentSection("comments", new CommentPage() { Url = @"http://news.ycombinator.com/newcomments" }));
 
@@ -71,7 +71,7 @@ namespace HackerNewsReader.ViewModel
 
         private void LoadSection()
         {
-            throw new NotImplementedException();        
+            RefreshCurrentPage(false);
         }
 
         #endregion

@@ -26,7 +26,6 @@ namespace PhoneHost
         {
             MessageBox.Answers = input;
             _ui = Dispatcher.StartNew();
-            _ui.BeginInvoke(() => { });
             _app = new HackerNewsReader.App();
             var manifest = XDocument.Load(Application.GetResourceStream(new Uri("/HackerNewsReader;component/Properties/WMAppManifest.xml", UriKind.Relative)).Stream);
             var startPage = (string)manifest.Descendants("DefaultTask").Single().Attribute("NavigationPage");
