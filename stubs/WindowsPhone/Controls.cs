@@ -45,19 +45,14 @@ namespace System.Windows.Controls
     public class Button : ContentControl
     {
         public ICommand Command { get; set; }
-        public event RoutedEventHandler Click;
 
         internal void Press()
         {
-            if (Click != null) Click(this, new RoutedEventArgs());
             if (Command != null && Command.CanExecute(null)) Command.Execute(null);
         }
     }
 
-    public class RoutedEventArgs : EventArgs { }
-    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
-
-    public class SelectionChangedEventArgs : RoutedEventArgs
+    public class SelectionChangedEventArgs : EventArgs
     {
         public SelectionChangedEventArgs(IList removedItems, IList addedItems)
         {
@@ -227,22 +222,18 @@ namespace System.Windows.Documents
 
 namespace System.Windows.Media
 {
-    public struct Color
-    {
-        public byte A, R, G, B;
-    }
+    public struct Color { }
 
     public static class Colors
     {
-        public static Color Black { get { return new Color { A = 255 }; } }
+        public static Color Black { get { return new Color(); } }
     }
 
     public abstract class Brush : DependencyObject { }
 
     public class SolidColorBrush : Brush
     {
-        public SolidColorBrush(Color color) { Color = color; }
-        public Color Color { get; set; }
+        public SolidColorBrush(Color color) { }
     }
 
     public abstract class Transform : DependencyObject { }
@@ -250,10 +241,9 @@ namespace System.Windows.Media
     public class TranslateTransform : Transform
     {
         public double X { get; set; }
-        public double Y { get; set; }
     }
 
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { Uniform }
 
     public abstract class ImageSource : DependencyObject { }
 
@@ -291,9 +281,7 @@ namespace System.Windows.Media.Animation
 {
     public struct Duration
     {
-        public Duration(TimeSpan timeSpan) { TimeSpan = timeSpan; }
-        public TimeSpan TimeSpan { get; private set; }
-        public static implicit operator Duration(TimeSpan timeSpan) { return new Duration(timeSpan); }
+        public static implicit operator Duration(TimeSpan timeSpan) { return new Duration(); }
     }
 
     public interface IEasingFunction { }
@@ -335,7 +323,7 @@ namespace System.Windows
 {
     public sealed class PropertyPath
     {
-        public PropertyPath(string path, params object[] pathParameters) { Path = path; }
+        public PropertyPath(string path) { Path = path; }
         public string Path { get; private set; }
     }
 }

@@ -67,7 +67,7 @@ namespace Microsoft.Phone.Controls
                 }
                 catch (Exception ex)
                 {
-                    var failed = new NavigationFailedEventArgs(source, ex);
+                    var failed = new NavigationFailedEventArgs();
                     if (NavigationFailed != null) NavigationFailed(this, failed);
                     if (failed.Handled) return;
                     throw;
@@ -90,7 +90,7 @@ namespace Microsoft.Phone.Controls
 
         private void Show(PhoneApplicationPage page, Uri source)
         {
-            var e = new NavigationEventArgs(page, source);
+            var e = new NavigationEventArgs(source);
             var old = Content as PhoneApplicationPage;
             if (old != null) old.NavigatedFrom(e);
             Content = page;
@@ -122,7 +122,6 @@ namespace Microsoft.Phone.Controls
 
         public Pivot() { _items = new ElementCollection<object>(this); }
 
-        public object Title { get; set; }
         public ElementCollection<object> Items { get { return _items; } }
         internal override IList Entries { get { return _items; } }
         public event EventHandler<PivotItemEventArgs> LoadingPivotItem;
@@ -157,9 +156,9 @@ namespace Microsoft.Phone.Controls
             {
                 if (e.Error != null)
                 {
-                    if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs(uri, e.Error));
+                    if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
                 }
-                else if (Navigated != null) Navigated(this, new NavigationEventArgs(e.Result, uri));
+                else if (Navigated != null) Navigated(this, new NavigationEventArgs(uri));
             };
             client.DownloadStringAsync(uri);
         }
@@ -188,13 +187,10 @@ namespace Microsoft.Phone.Shell
         public string Text { get; set; }
         public bool IsEnabled { get; set; }
         public ICommand Command { get; set; }
-        public event EventHandler Click;
 
         internal void Press()
         {
-            if (!IsEnabled) return;
-            if (Click != null) Click(this, EventArgs.Empty);
-            if (Command != null && Command.CanExecute(null)) Command.Execute(null);
+            if (IsEnabled && Command != null && Command.CanExecute(null)) Command.Execute(null);
         }
     }
 

@@ -20,7 +20,6 @@ namespace System.Windows
 
     public class PropertyMetadata
     {
-        public PropertyMetadata(object defaultValue) : this(defaultValue, null) { }
         public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback)
         {
             DefaultValue = defaultValue;
@@ -32,12 +31,7 @@ namespace System.Windows
 
     public class DependencyPropertyChangedEventArgs : EventArgs
     {
-        internal DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
-        {
-            Property = property; OldValue = oldValue; NewValue = newValue;
-        }
-        public DependencyProperty Property { get; private set; }
-        public object OldValue { get; private set; }
+        internal DependencyPropertyChangedEventArgs(object newValue) { NewValue = newValue; }
         public object NewValue { get; private set; }
     }
 
@@ -72,7 +66,7 @@ namespace System.Windows
             var old = GetValue(dp);
             _values[dp] = value;
             if (!Equals(old, value) && dp.Metadata != null && dp.Metadata.PropertyChangedCallback != null)
-                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(value));
         }
     }
 
@@ -190,11 +184,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
-        {
-            ExceptionObject = ex; Handled = handled;
-        }
-        public Exception ExceptionObject { get; set; }
         public bool Handled { get; set; }
     }
 
@@ -214,7 +203,7 @@ namespace System.Windows
         /// <summary>Raises UnhandledException; true when a handler marked it handled.</summary>
         internal bool OnUnhandledException(Exception ex)
         {
-            var args = new ApplicationUnhandledExceptionEventArgs(ex, false);
+            var args = new ApplicationUnhandledExceptionEventArgs();
             if (UnhandledException != null) UnhandledException(this, args);
             return args.Handled;
         }
@@ -225,7 +214,7 @@ namespace System.Windows
             var parts = uriResource.OriginalString.TrimStart('/').Split(new[] { ";component/" }, 2, StringSplitOptions.None);
             var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == parts[0]);
             var stream = assembly == null || parts.Length < 2 ? null : assembly.GetManifestResourceStream(parts[1]);
-            return stream == null ? null : new StreamResourceInfo(stream, null);
+            return stream == null ? null : new StreamResourceInfo(stream);
         }
 
         public static void LoadComponent(object component, Uri resourceLocator)
@@ -237,7 +226,7 @@ namespace System.Windows
     }
 
     public enum MessageBoxButton { OK, OKCancel }
-    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2 }
 
     /// <summary>Prints the dialog and takes the user's answer, ok or cancel, as the next input line.</summary>
     public static class MessageBox
@@ -258,9 +247,8 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        internal StreamResourceInfo(Stream stream) { Stream = stream; }
         public Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }
 
@@ -347,16 +335,12 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
-        public object Content { get; private set; }
+        public NavigationEventArgs(Uri uri) { Uri = uri; }
         public Uri Uri { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
-        public Uri Uri { get; private set; }
-        public Exception Exception { get; private set; }
         public bool Handled { get; set; }
     }
 
