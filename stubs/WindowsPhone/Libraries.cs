@@ -32,16 +32,16 @@ namespace GalaSoft.MvvmLight.Messaging
         public DialogMessage(object sender, string content, Action<MessageBoxResult> callback)
             : base(sender, content)
         {
-            Callback = callback;
+            _callback = callback;
         }
 
         public MessageBoxButton Button { get; set; }
         public string Caption { get; set; }
-        public Action<MessageBoxResult> Callback { get; private set; }
+        private readonly Action<MessageBoxResult> _callback;
 
         public void ProcessCallback(MessageBoxResult result)
         {
-            if (Callback != null) Callback(result);
+            if (_callback != null) _callback(result);
         }
     }
 }

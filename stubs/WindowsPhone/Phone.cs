@@ -78,19 +78,19 @@ namespace Microsoft.Phone.Controls
                     .ToDictionary(p => Uri.UnescapeDataString(p[0]), p => p.Length > 1 ? Uri.UnescapeDataString(p[1]) : ""));
                 var old = Content as PhoneApplicationPage;
                 if (old != null) _backStack.Push(old);
-                Show(page, source);
+                Show(page);
             });
             return true;
         }
 
         public void GoBack()
         {
-            Show(_backStack.Pop(), null);
+            Show(_backStack.Pop());
         }
 
-        private void Show(PhoneApplicationPage page, Uri source)
+        private void Show(PhoneApplicationPage page)
         {
-            var e = new NavigationEventArgs(source);
+            var e = new NavigationEventArgs();
             var old = Content as PhoneApplicationPage;
             if (old != null) old.NavigatedFrom(e);
             Content = page;
@@ -158,7 +158,7 @@ namespace Microsoft.Phone.Controls
                 {
                     if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
                 }
-                else if (Navigated != null) Navigated(this, new NavigationEventArgs(uri));
+                else if (Navigated != null) Navigated(this, new NavigationEventArgs());
             };
             client.DownloadStringAsync(uri);
         }

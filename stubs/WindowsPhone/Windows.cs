@@ -37,12 +37,11 @@ namespace System.Windows
 
     public sealed class DependencyProperty
     {
-        internal string Name;
         internal PropertyMetadata Metadata;
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            return new DependencyProperty { Name = name, Metadata = typeMetadata };
+            return new DependencyProperty { Metadata = typeMetadata };
         }
 
         public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
@@ -333,11 +332,7 @@ namespace System.Windows.Threading
 
 namespace System.Windows.Navigation
 {
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(Uri uri) { Uri = uri; }
-        public Uri Uri { get; private set; }
-    }
+    public class NavigationEventArgs : EventArgs { }
 
     public class NavigationFailedEventArgs : EventArgs
     {

@@ -90,7 +90,7 @@ namespace HackerNewsReader.Tests
         public void ItemPageWithANonNumericSelectionStaysEmpty()
         {
             var page = new ItemPage { NavigationContext = new NavigationContext(new Dictionary<string, string> { { "selectedItem", "abc" } }) };
-            page.NavigatedTo(new NavigationEventArgs(null));
+            page.NavigatedTo(new NavigationEventArgs());
             Assert.Null(page.DataContext);
             Assert.Null(((WebBrowser)page.FindName("webBrowser1")).Source);
         }
