@@ -51,7 +51,9 @@ namespace HackerNewsReader
                 return false;
             }
 
-            return _isolatedStore.Remove(key);
+            bool removed = _isolatedStore.Remove(key);
+            _isolatedStore.Save();
+            return removed;
         }
 
         /// Get a setting value or default if the key does not exist

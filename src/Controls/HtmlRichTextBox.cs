@@ -25,7 +25,7 @@ namespace HackerNewsReader.Controls
         // Using a DependencyProperty as the backing store for Html.
         // This enables animation, styling, binding, etc...
         public static DependencyProperty HtmlProperty = DependencyProperty.Register( "Html",
-            typeof(string), typeof(RichTextBox), 
+            typeof(string), typeof(HtmlRichTextBox), 
                         new PropertyMetadata("", new PropertyChangedCallback(OnHtmlChanged)));
 
         
@@ -35,10 +35,12 @@ namespace HackerNewsReader.Controls
             if (rtb == null)
                 return;
 
-            string test = (string)args.NewValue;
+            string test = (string)args.NewValue ?? string.Empty;
 
-            // Each piece, including any text before the first <p>, becomes one paragraph. "a<p>b"
-            // gives two. An empty string gives one empty paragraph.
+            // The paragraphs of a previous value are replaced. Each piece, including any text before
+            // the first <p>, becomes one paragraph. "a<p>b" gives two. An empty or null string gives
+            // one empty paragraph.
+            rtb.Blocks.Clear();
             var values = System.Text.RegularExpressions.Regex.Split(test, "<p>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
             foreach (string i in values)
             {

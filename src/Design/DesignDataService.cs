@@ -24,7 +24,8 @@ namespace HackerNewsReader.Design
             var resourceInfo = Application.GetResourceStream(new Uri("/HackerNewsReader;component/SampleData/SampleHN.html", UriKind.Relative));
 
             var htmlDoc = new HtmlDocument();
-            htmlDoc.Load(resourceInfo.Stream);
+            using (var stream = resourceInfo.Stream)
+                htmlDoc.Load(stream);
 
 			var newPage = DataService.ParseItemPageHtml(itemPage, htmlDoc, 1);
 
@@ -37,7 +38,8 @@ namespace HackerNewsReader.Design
             // Same approach for comments, using a separate sample file.
             var resourceInfo = Application.GetResourceStream(new Uri("/HackerNewsReader;component/SampleData/SampleHNComment.html", UriKind.Relative));
             var htmlDoc = new HtmlDocument();
-            htmlDoc.Load(resourceInfo.Stream);
+            using (var stream = resourceInfo.Stream)
+                htmlDoc.Load(stream);
 
             var newPage = DataService.ParseCommentPageHtml(htmlDoc);
 

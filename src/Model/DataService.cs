@@ -108,9 +108,9 @@ namespace HackerNewsReader.Model
                         hnItem.CommentUrl = "http://news.ycombinator.com/" + commentLink.Url;
 
                         int commentCount = 0;
-                        // "12 comments" gives 12. Any text without "comments" and a space, such as
-                        // a discuss link, leaves the count at 0.
-                        if (commentLink.Text.Contains("comments") && commentLink.Text.Contains(" "))
+                        // "12 comments" gives 12, "1 comment" gives 1. Any text without "comment" and
+                        // a space, such as a discuss link, leaves the count at 0.
+                        if (commentLink.Text.Contains("comment") && commentLink.Text.Contains(" "))
                             commentCount = int.Parse(commentLink.Text.Split(' ')[0]);
 
                         hnItem.CommentCount = commentCount;
@@ -229,8 +229,9 @@ namespace HackerNewsReader.Model
 			    try
 			    {
 			        // The callback gets a new page from the parser, not the instance passed in, so
-			        // its Url is not copied over.
+			        // its Url is copied over.
 			        var commentsParsed = ParseCommentPageHtml(htmlDoc);
+			        commentsParsed.Url = commentPage.Url;
 			        callback(commentsParsed, null);
 			    }
 			    catch (Exception ex)
@@ -271,19 +272,22 @@ namespace HackerNewsReader.Model
                         comment.UserUrl = "http://news.ycombinator.com/" + user.Url;
                         comment.PostedByUser = user.Text;
                     }
-                    if (q[i + 1].Text == "link")
+                    if (i + 1 < q.Count && q[i + 1].Text == "link")
                     {
                         var link = q[i + 1];
                         comment.Url = "http://news.ycombinator.com/" + link.Url;
                     }
-                    if (q[i + 2].Text == "parent")
+                    if (i + 2 < q.Count && q[i + 2].Text == "parent")
                     {
                         var parentLink = q[i + 2];
                         comment.ParentCommentUrl = "http://news.ycombinator.com/" + parentLink.Url;
                     }
-                    if (q[i + 3].Url.StartsWith("item?"))
+                    // Without a parent link, as on a top-level comment, the item link comes one
+                    // place earlier.
+                    int onIndex = comment.ParentCommentUrl == null ? i + 2 : i + 3;
+                    if (onIndex < q.Count && q[onIndex].Url.StartsWith("item?"))
                     {
-                        var onLink = q[i + 3];
+                        var onLink = q[onIndex];
                         comment.ItemId = int.Parse(onLink.Url.Split('=')[1]);
                         // When both a parent link and an item link are present, the item link
                         // overwrites ParentCommentUrl.
@@ -295,10 +299,10 @@ namespace HackerNewsReader.Model
                 }
             }
 
-            // Texts are paired with the parsed headers by position, so both queries must yield the
-            // same elements in the same order.
-            var comments = htmlDoc.DocumentNode.Descendants("span").Where(tr => tr.GetAttributeValue("class", "").Contains("comment")).SelectMany(tr => tr.Descendants("font")).ToArray();
-            for (int i = 0; i < comments.Length; i++)
+            // Texts are paired with the parsed headers by position: the first font of each comment
+            // span, as far as both go.
+            var comments = htmlDoc.DocumentNode.Descendants("span").Where(tr => tr.GetAttributeValue("class", "").Contains("comment")).SelectMany(tr => tr.Descendants("font").Take(1)).ToArray();
+            for (int i = 0; i < comments.Length && i < commentPage.Comments.Count; i++)
             {
                 var comment = comments[i].InnerHtml;
                 commentPage.Comments[i].Text = comment;

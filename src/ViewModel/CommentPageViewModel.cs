@@ -151,7 +151,8 @@ namespace HackerNewsReader.ViewModel
                                            "                                                          Error details:\r\n" +
                                            "                                                          " + DateTime.Now.ToString(CultureInfo.InvariantCulture) + error.Message + error.StackTrace
                                 };
-                                email.Show();
+                                if (res == MessageBoxResult.OK)
+                                    email.Show();
                             }
                         )
                         { Button = MessageBoxButton.OKCancel, Caption = "Application Error" });

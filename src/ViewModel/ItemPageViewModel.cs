@@ -90,7 +90,8 @@ namespace HackerNewsReader.ViewModel
                                                                    To = "hackernews@newsreader.example"
                                                                };
 
-                                    emailComposeTask.Show();
+                                    if (res == MessageBoxResult.OK)
+                                        emailComposeTask.Show();
                                 })
                                       {
                                           Caption = "Application Error",

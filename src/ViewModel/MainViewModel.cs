@@ -60,7 +60,7 @@ namespace HackerNewsReader.ViewModel
             // Status messages from anywhere drive StatusMessage, IsBusy and the paging flags.
             Messenger.Default.Register<Messages.StatusMessage>(this, SetStatusMssage);
 
-            StatusMessage = "Test!";
+            StatusMessage = string.Empty;
 
             RefreshCurrentPageCommand = new RelayCommand(RefreshCurrentPage);
             LoadSectionCommand = new RelayCommand(LoadSection);

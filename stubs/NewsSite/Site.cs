@@ -131,7 +131,7 @@ namespace NewsSite
             return "<tr><td class=\"title\">" + nr + ".</td><td><a id=\"up_" + s[0] + "\" href=\"vote?for=" + s[0] + "&amp;dir=up\"><img src=\"grayarrow.gif\"></a></td>"
                 + "<td class=\"title\"><a href=\"" + url + "\">" + s[5] + "</a></td></tr>"
                 + "<tr><td colspan=\"2\"></td><td class=\"subtext\"><span id=\"score_" + s[0] + "\">" + s[1] + " points</span> by <a href=\"user?id=" + s[3] + "\">" + s[3] + "</a> "
-                + Age(s[2]) + "  | <a href=\"item?id=" + s[0] + "\">" + (count == 0 ? "discuss" : count + " comments") + "</a></td></tr>";
+                + Age(s[2]) + "  | <a href=\"item?id=" + s[0] + "\">" + (count == 0 ? "discuss" : count + (count == 1 ? " comment" : " comments")) + "</a></td></tr>";
         }
 
         private string Comment(string[] c)

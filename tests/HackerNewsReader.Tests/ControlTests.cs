@@ -32,6 +32,10 @@ namespace HackerNewsReader.Tests
             Assert.Equal(new object[] { "blockquote:q", 18.0 }, new object[] { quote.Text, quote.FontSize });
             var image = (Image)((InlineUIContainer)paragraphs[3].Inlines.Single()).Child;
             Assert.Equal("http://i.example/p.png", ((BitmapImage)image.Source).UriSource.ToString());
+            box.Html = "other";
+            Assert.Equal("other", ((Run)((Paragraph)box.Blocks.Single()).Inlines.Single()).Text);
+            box.Html = null;
+            Assert.Equal("", ((Run)((Paragraph)box.Blocks.Single()).Inlines.Single()).Text);
         }
 
         [Fact]

@@ -26,7 +26,8 @@ namespace HackerNewsReader.Tests
         [Fact]
         public void StoryParserReadsLinksPointsAgeAndMore()
         {
-            var html = string.Format(Story, 7, "http://a.example/x", 57, "12 comments") + string.Format(Story, 8, "item?id=8", 3, "discuss");
+            var html = string.Format(Story, 7, "http://a.example/x", 57, "12 comments") + string.Format(Story, 8, "item?id=8", 3, "discuss")
+                + string.Format(Story, 9, "item?id=9", 1, "1 comment");
             var page = DataService.ParseItemPageHtml(new ItemPage(), Html(html + "<a href=\"news?p=2\">More</a>"), 31);
             var first = page.Items[0];
             var second = page.Items[1];
@@ -34,6 +35,7 @@ namespace HackerNewsReader.Tests
                 new object[] { first.Nr, first.Id, first.Title, first.Url, first.PostedByUser, first.UserUrl, first.CommentUrl, first.CommentCount, first.Points, first.PostedAgo });
             Assert.Equal("vote?for=7&amp;dir=up", first.VoteUrl);
             Assert.Equal(new object[] { 32, "http://news.ycombinator.com/item?id=8", 0 }, new object[] { second.Nr, second.Url, second.CommentCount });
+            Assert.Equal(1, page.Items[2].CommentCount);
             Assert.Equal("http://news.ycombinator.com/news?p=2", page.NextPageUrl);
             Assert.Equal("http://news.ycombinator.com/newest?p=2",
                 DataService.ParseItemPageHtml(new ItemPage(), Html("<a href=\"/newest?p=2\">More</a>"), 1).NextPageUrl);
@@ -51,11 +53,15 @@ namespace HackerNewsReader.Tests
         {
             const string comment = "<span class=\"comhead\"><a href=\"user?id=bob\">bob</a> 5 minutes ago | <a href=\"item?id=20\">link</a> | " +
                 "<a href=\"item?id=19\">parent</a> | on: <a href=\"item?id=10\">The story</a></span><span class=\"comment\"><font color=\"#000000\">{0}</font></span>";
-            var page = DataService.ParseCommentPageHtml(Html(string.Format(comment, "one") + string.Format(comment, "two") + "<a href=\"newcomments?p=2\">More</a>"));
+            const string withoutParent = "<span class=\"comhead\"><a href=\"user?id=amy\">amy</a> | <a href=\"item?id=21\">link</a> | on: <a href=\"item?id=11\">Other</a></span>" +
+                "<span class=\"comment\"><font>three</font></span>";
+            var page = DataService.ParseCommentPageHtml(Html(string.Format(comment, "one") + string.Format(comment, "two</font><font size=\"1\">reply") + withoutParent
+                + "<a href=\"newcomments?p=2\">More</a>"));
             var first = page.Comments[0];
             Assert.Equal(new object[] { "bob", "http://news.ycombinator.com/user?id=bob", "http://news.ycombinator.com/item?id=20", 10, "http://news.ycombinator.com/item?id=10", "The story", "one" },
                 new object[] { first.PostedByUser, first.UserUrl, first.Url, first.ItemId, first.ParentCommentUrl, first.OnTitle, first.Text });
             Assert.Equal("two", page.Comments[1].Text);
+            Assert.Equal(new object[] { 11, "Other", "three" }, new object[] { page.Comments[2].ItemId, page.Comments[2].OnTitle, page.Comments[2].Text });
             Assert.Equal("bob | on: The story", first.Header);
             Assert.Equal("http://news.ycombinator.com/newcomments?p=2", page.NextPageUrl);
             Assert.Null(DataService.ParseCommentPageHtml(Html("<a href=\"a\">More</a><a href=\"b\">More</a>")).NextPageUrl);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
+using HackerNewsReader.Model;
 using HackerNewsReader.ViewModel;
 using Microsoft.Phone.Shell;
 using Xunit;
@@ -55,6 +56,10 @@ namespace HackerNewsReader.Tests
             Assert.Contains("walter | on: Lessons from ten years of on-call", screen);
             Assert.Contains("    **Summary**Shorter than it looks, worth reading.", screen);
             Assert.Contains("    [image http://img.example/chart.png]", screen);
+            CommentPage refreshed = null;
+            new DataService().RefreshCommentPage(new CommentPage { Url = "http://news.ycombinator.com/newcomments" }, (page, error) => refreshed = page);
+            phone.Do("pivot comments");
+            Assert.Equal("http://news.ycombinator.com/newcomments", refreshed.Url);
         }
 
         [Fact]
@@ -153,6 +158,21 @@ namespace HackerNewsReader.Tests
             Assert.Contains("[dialog] Application Error: An application error has occurred.", output);
             Assert.Contains("[email] to: hackernews@newsreader.example | subject: Hacker News Error Report", output);
             Assert.Contains("PostedTime error", output);
+        }
+    }
+
+    public class BrokenCommentsTests : SiteTests
+    {
+        public BrokenCommentsTests() : base("broken-comments.txt") { }
+
+        [Fact]
+        public void CancellingTheErrorDialogMailsNothing()
+        {
+            var phone = StartPhone("cancel\ncancel\n");
+            phone.Do("pivot comments");
+            var output = Output.ToString();
+            Assert.Equal(3, output.Split("[dialog] Application Error").Length);
+            Assert.DoesNotContain("[email]", output);
         }
     }
 }
