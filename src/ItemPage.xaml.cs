@@ -27,19 +27,16 @@ namespace HackerNewsReader
 
 			// The indexer throws if selectedItem is absent; a non-numeric value ends setup
 			// silently.
-			var s = this.NavigationContext.QueryString["selectedItem"];
-			int y;
-			var parts = Int32.TryParse(s, out y);
+			var selectedItem = this.NavigationContext.QueryString["selectedItem"];
+			int itemId;
 
-			if (!parts)
+			if (!Int32.TryParse(selectedItem, out itemId))
 			{
 				return;
 			}
 
-			var f = ViewModel.ViewModelLocator.Main;
-
 			// The page shows whatever item the main view model currently has selected.
-			var itemViewModel = f.SelectedItem;
+			var itemViewModel = ViewModel.ViewModelLocator.Main.SelectedItem;
 
 			DataContext = itemViewModel;
 

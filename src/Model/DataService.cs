@@ -33,17 +33,15 @@ namespace HackerNewsReader.Model
 
 			    // Cleared before parsing so a refresh does not append a second copy of the items.
 			    itemPage.Items.Clear();
-			    var resultString = e.Result;
-
 			    var htmlDoc = new HtmlDocument();
-			    htmlDoc.LoadHtml(resultString);
+			    htmlDoc.LoadHtml(e.Result);
 			    try
 			    {
 			        // Items are numbered from StartNr, so a later page carries on the count from
 			        // the page before it.
-			        var itempage = ParseItemPageHtml(itemPage, htmlDoc, itemPage.StartNr);
-			        itempage.Url = itemPage.Url;
-			        callback(itempage, null);
+			        var parsedPage = ParseItemPageHtml(itemPage, htmlDoc, itemPage.StartNr);
+			        parsedPage.Url = itemPage.Url;
+			        callback(parsedPage, null);
 			    }
 			    catch (Exception ex)
 			    {
@@ -73,27 +71,27 @@ namespace HackerNewsReader.Model
                                 Text = lnks.InnerText
                             });
 
-            var q = allLinks.ToList();
+            var links = allLinks.ToList();
 
             itemPage.Generated = DateTime.UtcNow;
             int itemnr = startNrFrom;
 
-            for (int i = 0; i < q.Count; i++)
+            for (int i = 0; i < links.Count; i++)
             {
-                var item = q[i];
+                var link = links[i];
                 // Only vote links (id "up_<number>") start an item, e.g. "up_123" gives Id 123.
                 // The three links after it are read as title, user and comments.
-                if (!string.IsNullOrEmpty(item.Id) && item.Id.StartsWith("up_"))
+                if (!string.IsNullOrEmpty(link.Id) && link.Id.StartsWith("up_"))
                 {
                     var hnItem = new Item(itemnr);
                     try
                     {
-                        hnItem.VoteUrl = q[i].Url;
-                        var split3 = item.Id.Split('_');
-                        var itemNumber = split3[1];
+                        hnItem.VoteUrl = links[i].Url;
+                        var idParts = link.Id.Split('_');
+                        var itemNumber = idParts[1];
 
                         hnItem.Id = int.Parse(itemNumber);
-                        var detailLink = q[i + 1];
+                        var detailLink = links[i + 1];
                         string url = detailLink.Url;
                         if (url.StartsWith("item?")) // some links may be external so leave them.
                         {
@@ -101,10 +99,10 @@ namespace HackerNewsReader.Model
                         }
                         hnItem.Url = url;
                         hnItem.Title = detailLink.Text;
-                        var userLink = q[i + 2];
+                        var userLink = links[i + 2];
                         hnItem.PostedByUser = userLink.Text;
                         hnItem.UserUrl = "http://news.ycombinator.com/" + userLink.Url;
-                        var commentLink = q[i + 3];
+                        var commentLink = links[i + 3];
                         hnItem.CommentUrl = "http://news.ycombinator.com/" + commentLink.Url;
 
                         int commentCount = 0;
@@ -122,20 +120,20 @@ namespace HackerNewsReader.Model
                     }
                     catch (Exception ex)
                     {
-                        throw new Exception("ItemParse error: " + item, ex);
+                        throw new Exception("ItemParse error: " + link, ex);
                     }
                 }
                 // Tested against the link at the current index, which is never the vote link of an
                 // item read in this pass.
-                if (item.Text == "More")
+                if (link.Text == "More")
                 {
-                    string moreLink = item.Url;
+                    string moreLink = link.Url;
                     // A leading slash is joined to the bare host so the URL does not get a double
                     // slash.
                     if (moreLink.StartsWith("/"))
-                        itemPage.NextPageUrl = "http://news.ycombinator.com" + item.Url;
+                        itemPage.NextPageUrl = "http://news.ycombinator.com" + link.Url;
                     else
-                        itemPage.NextPageUrl = "http://news.ycombinator.com/" + item.Url;
+                        itemPage.NextPageUrl = "http://news.ycombinator.com/" + link.Url;
                     // Links after "More" are not scanned.
                     break;
                 }
@@ -145,13 +143,13 @@ namespace HackerNewsReader.Model
 
             // Second pass over the subtext rows. Items are matched by id, so an item without a
             // matching row keeps 0 points and a null PostedAgo.
-            var metaInfo = (from lnks in htmlDoc.DocumentNode.Descendants()
-                            where lnks.Name == "td" &&
-                            lnks.Attributes["class"] != null &&
-                            lnks.Attributes["class"].Value == "subtext"
+            var metaInfo = (from cell in htmlDoc.DocumentNode.Descendants()
+                            where cell.Name == "td" &&
+                            cell.Attributes["class"] != null &&
+                            cell.Attributes["class"].Value == "subtext"
                             select new
                             {
-                                Text = lnks.InnerHtml
+                                Text = cell.InnerHtml
                             })
                 ;
 
@@ -164,8 +162,8 @@ namespace HackerNewsReader.Model
                     {
                         // For a first segment like `<span id="score_123"`, the part after '_' is
                         // `123"`, and trimming the quote gives 123.
-                        string splithString = splitPostedTime[0].Split('_')[1];
-                        int id = int.Parse(splithString.TrimEnd('"'));
+                        string idText = splitPostedTime[0].Split('_')[1];
+                        int id = int.Parse(idText.TrimEnd('"'));
                         // Text right after the first '>', e.g. "57 points</span", gives 57.
                         int points = int.Parse(splitPostedTime[1].Split(' ')[0]);
                         // The fifth '>' segment, cut at the first '|' and trimmed, is the age
@@ -222,10 +220,8 @@ namespace HackerNewsReader.Model
 			        return;
 			    }
 
-			    var resultString = e.Result;
-
 			    var htmlDoc = new HtmlDocument();
-			    htmlDoc.LoadHtml(resultString);
+			    htmlDoc.LoadHtml(e.Result);
 			    try
 			    {
 			        // The callback gets a new page from the parser, not the instance passed in, so
@@ -248,7 +244,7 @@ namespace HackerNewsReader.Model
             var commentPage = new CommentPage();
             commentPage.Generated = DateTime.UtcNow;
 
-            foreach (var commentHeader in htmlDoc.DocumentNode.Descendants("span").Where(tr => tr.GetAttributeValue("class", "").Contains("comhead")).ToArray())
+            foreach (var commentHeader in htmlDoc.DocumentNode.Descendants("span").Where(span => span.GetAttributeValue("class", "").Contains("comhead")).ToArray())
             {
                 var allLinks = (from lnks in commentHeader.Descendants() 
                                 where lnks.Name == "a" && lnks.Attributes["href"] != null
@@ -259,35 +255,35 @@ namespace HackerNewsReader.Model
                                     Text = lnks.InnerText
                                 });
 
-                var q = allLinks.ToList();
-                for (int i = 0; i < q.Count; i++)
+                var links = allLinks.ToList();
+                for (int i = 0; i < links.Count; i++)
                 {
                     // ItemId starts at 1 and changes only when an "item?" link is found.
                     var comment = new Comment(1);
                     //userid
-                    if (q[i].Url.StartsWith("user"))
+                    if (links[i].Url.StartsWith("user"))
                     {
-                        var user = q[i];
+                        var user = links[i];
                         comment.PostedByUser = user.Text;
                         comment.UserUrl = "http://news.ycombinator.com/" + user.Url;
                         comment.PostedByUser = user.Text;
                     }
-                    if (i + 1 < q.Count && q[i + 1].Text == "link")
+                    if (i + 1 < links.Count && links[i + 1].Text == "link")
                     {
-                        var link = q[i + 1];
+                        var link = links[i + 1];
                         comment.Url = "http://news.ycombinator.com/" + link.Url;
                     }
-                    if (i + 2 < q.Count && q[i + 2].Text == "parent")
+                    if (i + 2 < links.Count && links[i + 2].Text == "parent")
                     {
-                        var parentLink = q[i + 2];
+                        var parentLink = links[i + 2];
                         comment.ParentCommentUrl = "http://news.ycombinator.com/" + parentLink.Url;
                     }
                     // Without a parent link, as on a top-level comment, the item link comes one
                     // place earlier.
                     int onIndex = comment.ParentCommentUrl == null ? i + 2 : i + 3;
-                    if (onIndex < q.Count && q[onIndex].Url.StartsWith("item?"))
+                    if (onIndex < links.Count && links[onIndex].Url.StartsWith("item?"))
                     {
-                        var onLink = q[onIndex];
+                        var onLink = links[onIndex];
                         comment.ItemId = int.Parse(onLink.Url.Split('=')[1]);
                         // When both a parent link and an item link are present, the item link
                         // overwrites ParentCommentUrl.
@@ -301,11 +297,10 @@ namespace HackerNewsReader.Model
 
             // Texts are paired with the parsed headers by position: the first font of each comment
             // span, as far as both go.
-            var comments = htmlDoc.DocumentNode.Descendants("span").Where(tr => tr.GetAttributeValue("class", "").Contains("comment")).SelectMany(tr => tr.Descendants("font").Take(1)).ToArray();
-            for (int i = 0; i < comments.Length && i < commentPage.Comments.Count; i++)
+            var commentTexts = htmlDoc.DocumentNode.Descendants("span").Where(span => span.GetAttributeValue("class", "").Contains("comment")).SelectMany(span => span.Descendants("font").Take(1)).ToArray();
+            for (int i = 0; i < commentTexts.Length && i < commentPage.Comments.Count; i++)
             {
-                var comment = comments[i].InnerHtml;
-                commentPage.Comments[i].Text = comment;
+                commentPage.Comments[i].Text = commentTexts[i].InnerHtml;
             }
 
 
