@@ -51,12 +51,12 @@ namespace HackerNewsReader {
 
       // Subscribes every time the property changes, including back to false, so setting it
       // repeatedly adds one more handler each time.
-      listBox.SelectionChanged += (s2, e2) => {
-        foreach (object item in e2.AddedItems) {
+      listBox.SelectionChanged += (sender, e) => {
+        foreach (object item in e.AddedItems) {
           FrameworkElement container = listBox.ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
           if (container != null) GetAnimation(container, true).Begin();
         }
-        foreach (object item in e2.RemovedItems) {
+        foreach (object item in e.RemovedItems) {
           FrameworkElement container = listBox.ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
           if (container != null) GetAnimation(container, false).Begin();
         }

@@ -33,10 +33,9 @@ namespace HackerNewsReader {
       /// </summary>
       IgnoreIdentityMatrix = 8,
       /// <summary>
-      /// 8 + 2 + 1 is IgnoreIdentityMatrix | AddToGroup | Create, value 11; Default has the same
-      /// value.
+      /// IgnoreIdentityMatrix | AddToGroup | Create, value 11; Default has the same value.
       /// </summary>
-      CreateOrAddAndIgnoreMatrix = 8 + 2 + 1,
-      Default = 8+2+1,
+      CreateOrAddAndIgnoreMatrix = IgnoreIdentityMatrix | AddToGroup | Create,
+      Default = CreateOrAddAndIgnoreMatrix,
     }
 }

@@ -35,49 +35,49 @@ namespace HackerNewsReader.Controls
             if (rtb == null)
                 return;
 
-            string test = (string)args.NewValue ?? string.Empty;
+            string html = (string)args.NewValue ?? string.Empty;
 
             // The paragraphs of a previous value are replaced. Each piece, including any text before
             // the first <p>, becomes one paragraph. "a<p>b" gives two. An empty or null string gives
             // one empty paragraph.
             rtb.Blocks.Clear();
-            var values = System.Text.RegularExpressions.Regex.Split(test, "<p>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
-            foreach (string i in values)
+            var values = System.Text.RegularExpressions.Regex.Split(html, "<p>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+            foreach (string piece in values)
             {
                 Paragraph paragraph = new Paragraph();
                 Run run = new Run();
-                Bold b = new Bold();
+                Bold bold = new Bold();
                 paragraph.Foreground = new SolidColorBrush(Colors.Black);
 
                 // Pieces without an img tag with src are text. Tags other than h3 and blockquote
                 // stay in the text as written.
-                if (!Regex.IsMatch(i.ToString(),
+                if (!Regex.IsMatch(piece,
                 @"<img\b[^<>]*?\bsrc\s*=\s*[""']?\s*(?<imgUrl>[^\s""'<>]*)[^<>]*?/?\s*>"))
                 {
                     // Text up to </h3> is bold. The remainder follows as a plain run in the same
                     // paragraph.
-                    if (i.Contains("</h3>"))
+                    if (piece.Contains("</h3>"))
                     {
-                        run.Text = i;
+                        run.Text = piece;
                         run.Text = System.Text.RegularExpressions.Regex.Replace(run.Text, "<h3>", "");
                         var result = System.Text.RegularExpressions.Regex.Split(run.Text, "</h3>", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
-                        b.Inlines.Add(result[0]);
-                        paragraph.Inlines.Add(b);
+                        bold.Inlines.Add(result[0]);
+                        paragraph.Inlines.Add(bold);
 
                         run.Text = result[1];
                         paragraph.Inlines.Add(run);
                     }
-                    else if (i.Contains("<blockquote>"))
+                    else if (piece.Contains("<blockquote>"))
                     {
                         // The opening tag becomes a "blockquote:" label, shown at font size 18.
-                        run.Text = System.Text.RegularExpressions.Regex.Replace(i, "<blockquote>", "blockquote:");
+                        run.Text = System.Text.RegularExpressions.Regex.Replace(piece, "<blockquote>", "blockquote:");
                         run.FontSize = 18;
                         paragraph.Inlines.Add(run);
                     }
                     else
                     {
-                        run.Text = i;
+                        run.Text = piece;
                         paragraph.Inlines.Add(run);
                     }
                    
@@ -87,7 +87,7 @@ namespace HackerNewsReader.Controls
                 {
                    Regex reImg = new Regex(@"http://[^\[^>]*?(gif|jpg|png|jpeg|bmp|bmp)",
                                                      RegexOptions.IgnoreCase);
-                   MatchCollection matchesImg = reImg.Matches(i.ToString());
+                   MatchCollection matchesImg = reImg.Matches(piece);
                    string value = null;
                    // When several URLs match, the last one is used.
                    foreach (Match match in matchesImg)
