@@ -76,8 +76,7 @@ namespace HackerNewsReader
 
         private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var listBox = ItemListBox;
-            if (listBox.SelectedIndex == -1)
+            if (ItemListBox.SelectedIndex == -1)
                 return;
         }
 

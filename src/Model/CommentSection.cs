@@ -17,13 +17,13 @@ namespace HackerNewsReader.Model
         /// Each added page gets the Url of the last existing page as its PreviousPageUrl. The first
         /// page keeps whatever PreviousPageUrl it already had.
         /// </summary>
-        public void AddPage(CommentPage itemPage)
+        public void AddPage(CommentPage commentPage)
         {
             if (Pages.Count > 0)
             {
-                itemPage.PreviousPageUrl = Pages[Pages.Count - 1].Url;
+                commentPage.PreviousPageUrl = Pages[Pages.Count - 1].Url;
             }
-            Pages.Add(itemPage); 
+            Pages.Add(commentPage); 
         }
 
         public string Title { get; set; }

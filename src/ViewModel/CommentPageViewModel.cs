@@ -177,7 +177,7 @@ namespace HackerNewsReader.ViewModel
                 else
                 {
                     Messenger.Default.Send<StatusMessage>(new StatusMessage(this, "Loading comments"));
-                    DispatcherHelper.UIDispatcher.BeginInvoke(new Action(() =>
+                    DispatcherHelper.UIDispatcher.BeginInvoke(() =>
                     {
                         // Assigning a fresh collection raises one Comments change, and the Adds
                         // that follow notify the bound list item by item.
@@ -186,7 +186,7 @@ namespace HackerNewsReader.ViewModel
                         {
                             Comments.Add(new CommentViewModel(_dataService) { Comment = c });
                         }
-                    }));
+                    });
                     Messenger.Default.Send<StatusMessage>(new StatusMessage(this, String.Empty));
                 }
             });

@@ -115,9 +115,9 @@ namespace HackerNewsReader.ViewModel
             {
                 throw new Exception("Pages collection not initialized!");
             }
-            foreach (CommentPage itemPage in commentSection.Pages)
+            foreach (CommentPage commentPage in commentSection.Pages)
             {
-                _pages.Add(new CommentPageViewModel(dataService, itemPage));
+                _pages.Add(new CommentPageViewModel(dataService, commentPage));
             }
             CurrentCommentPage = Pages[0];
         }

@@ -42,9 +42,9 @@ namespace HackerNewsReader.ViewModel
                 throw new Exception("Pages collection not initialized!");
             }
             
-            foreach (var i in itemSection.Pages)
+            foreach (var page in itemSection.Pages)
             {
-                _pages.Add(new ItemPageViewModel(dataService, i));
+                _pages.Add(new ItemPageViewModel(dataService, page));
             }
 
             CurrentItemPage = Pages[0];
@@ -110,7 +110,6 @@ namespace HackerNewsReader.ViewModel
         {
             get 
             {
-                var x = CurrentItemPage.ItemPage.NextPageUrl;
                 return CurrentItemPage.ItemPage.NextPageUrl; 
             } 
         }
